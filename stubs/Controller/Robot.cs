@@ -48,25 +48,28 @@ namespace BelneVel.KRCModel.Robot.Variables
 	{ private readonly Dictionary<string,VariableInfo> table=new Dictionary<string,VariableInfo>(StringComparer.OrdinalIgnoreCase);
 
 		public VariableInfo this[string name]
-		{ get { VariableInfo vi;
-				if(table.TryGetValue(name,out vi)) return vi;
-				// Element eines BOOL-Arrays, z.B. $OUT[5]
-				int open=name.IndexOf('['), index;
-				if(open>0 && name.EndsWith("]") && int.TryParse(name.Substring(open+1,name.Length-open-2),out index)
-					&& table.TryGetValue(name.Substring(0,open)+"[]",out vi) && vi.IsBoolArray
-					&& index>=1 && index<=vi.RawValue.Length)
-					return table[name]=new VariableInfo(name,vi,index);
-				throw Error("VariableUnknown",name);
+		{ get { VariableInfo vi=Find(name);
+				if(vi==null) throw Error("VariableUnknown",name);
+				return vi;
 			}
 		}
 
+		// Variable oder Element eines BOOL-Arrays (z.B. $OUT[5]), sonst null
+		private VariableInfo Find(string name)
+		{ VariableInfo vi;
+			if(table.TryGetValue(name,out vi)) return vi;
+			int open=name.IndexOf('['), index;
+			if(open>0 && name.EndsWith("]") && int.TryParse(name.Substring(open+1,name.Length-open-2),out index)
+				&& table.TryGetValue(name.Substring(0,open)+"[]",out vi) && vi.IsBoolArray
+				&& index>=1 && index<=vi.RawValue.Length)
+				return table[name]=new VariableInfo(name,vi,index);
+			return null;
+		}
+
 		internal void Set(string name, string text)
-		{ try
-			{ this[name].RawValue=text;
-			}
-			catch(KRCException)
-			{ table[name]=new VariableInfo(name,text);
-			}
+		{ VariableInfo vi=Find(name);
+			if(vi==null) table[name]=new VariableInfo(name,text);
+			else vi.RawValue=text;
 		}
 
 		internal static KRCException Error(string key, params string[] parameters)

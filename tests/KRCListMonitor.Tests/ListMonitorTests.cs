@@ -26,6 +26,7 @@ namespace BelneVel.KRCListMonitor.Tests
 		{ string file=Path.GetTempFileName();
 			File.WriteAllText(file,Table+variables);
 			RobotImpl.Instance.Load(file);
+			File.Delete(file);
 			XmlDocument config=new XmlDocument();
 			config.Load("KRCListMonitor.xml");
 			config.DocumentElement.SetAttribute("LowerBound",lowerBound);
@@ -44,8 +45,12 @@ namespace BelneVel.KRCListMonitor.Tests
 		{ return RobotImpl.Instance.KRLVariables[name].RawValue;
 		}
 
+		private string Cell(int col, int row)
+		{ return grid[col,row].FormattedValue.ToString();
+		}
+
 		private string[] Column(int col, int rows)
-		{ return Enumerable.Range(0,rows).Select(row => grid[col,row].FormattedValue.ToString()).ToArray();
+		{ return Enumerable.Range(0,rows).Select(row => Cell(col,row)).ToArray();
 		}
 
 		// Eingabe des Bedieners; false, wo kein Editieren beginnt
@@ -60,9 +65,9 @@ namespace BelneVel.KRCListMonitor.Tests
 		public void ShowsNumbersValuesAndStates()
 		{ Show("$IN[]=1000000000000001\n$OUT[]=0100000000000000\n$IOSIM_IN[]=\"2000000000000000\"\n$IOSIM_OUT[]=\"0300000000000000\"");
 			Assert.Equal(16,grid.RowCount);
-			Assert.Equal(new[]{"1","True","SIM","False",""},Enumerable.Range(0,5).Select(col => grid[col,0].FormattedValue.ToString()));
-			Assert.Equal(new[]{"2","False","","True","SIM"},Enumerable.Range(0,5).Select(col => grid[col,1].FormattedValue.ToString()));
-			Assert.Equal(new[]{"16","True"},Enumerable.Range(0,2).Select(col => grid[col,15].FormattedValue.ToString()));
+			Assert.Equal(new[]{"1","True","SIM","False",""},Enumerable.Range(0,5).Select(col => Cell(col,0)));
+			Assert.Equal(new[]{"2","False","","True","SIM"},Enumerable.Range(0,5).Select(col => Cell(col,1)));
+			Assert.Equal(new[]{"16","True"},Enumerable.Range(0,2).Select(col => Cell(col,15)));
 		}
 
 		[Fact]
@@ -78,7 +83,7 @@ namespace BelneVel.KRCListMonitor.Tests
 		{ Show("");
 			Assert.True(Enter(3,2,"True"));
 			Assert.Equal("TRUE",Variable("$OUT[3]"));
-			Assert.Equal("True",grid[3,2].FormattedValue);
+			Assert.Equal("True",Cell(3,2));
 			Assert.Contains("LogValueChanged $OUT[3] True",output.ToString());
 		}
 
