@@ -210,11 +210,11 @@ namespace BelneVel.KRCListMonitor
 		private void OnChanged(object sender, EventArgs ea)
 		{ VariableInfo vi=(VariableInfo)sender;
 			ADSValue val=vi.ADSValue;
-			System.Collections.BitArray valReverse=(System.Collections.BitArray)val.Value;
+			System.Collections.BitArray valBits=(System.Collections.BitArray)val.Value;
 			// Bit-Muster einfach auf DataGridView-Values umkopieren
 			for(int i=lowerBound;i<=upperBound;i++)
 			{
-				values[i-lowerBound]=valReverse[i-1]; 
+				values[i-lowerBound]=valBits[i-1]; 
 			}
 			// und Event auslösen
 			KLMDataChangedEventArgs ev=new KLMDataChangedEventArgs(col,values);
